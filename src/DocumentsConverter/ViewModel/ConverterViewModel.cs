@@ -56,10 +56,9 @@ namespace DocumentsConverter.ViewModel
             get => _adlFileName;
             set
             {
-                if (_adlFileName == value)
+                if (!SetProperty(ref _adlFileName, value, AdlFileNameChanged))
                     return;
 
-                SetProperty(ref _adlFileName, value, AdlFileNameChanged);
                 _unitOfWork?.Dispose();
                 _unitOfWork = null;
                 NewDocumentsTableExists = false;
@@ -198,14 +197,15 @@ namespace DocumentsConverter.ViewModel
             }
         }
 
-        private void SetProperty<T>(ref T field, T value, EventHandler changed, [CallerMemberName] string propertyName = null)
+        private bool SetProperty<T>(ref T field, T value, EventHandler changed, [CallerMemberName] string propertyName = null)
         {
             if (EqualityComparer<T>.Default.Equals(field, value))
-                return;
+                return false;
 
             field = value;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
             changed?.Invoke(this, EventArgs.Empty);
+            return true;
         }
     }
 }
