@@ -107,6 +107,7 @@ namespace DocumentsConverter.Dialogs
             catch (Exception ex)
             {
                 wizardPageConvert.AllowNext = false;
+                btStartUpload.Enabled = true;
                 ErrorBoxEx.ShowError(this,
                     CobraMain.MessageBoxTitle, Resources.DBERROR_CONVERSIONERROR, ex.Message, ex);
             }
