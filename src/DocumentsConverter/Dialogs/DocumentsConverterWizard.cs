@@ -28,7 +28,7 @@ namespace DocumentsConverter.Dialogs
             InitializeComponent();
         }
 
-        private void HelpManager()
+        private void ShowHelp()
         {
             ICobraHelpManager cobraHelpMgr = CobraMain.Container.ResolveType<ICobraHelpManager>();
 
@@ -158,12 +158,12 @@ namespace DocumentsConverter.Dialogs
         private void OnVistaWizard_HelpButtonClicked(object sender, CancelEventArgs e)
         {
             e.Cancel = true;
-            HelpManager();
+            ShowHelp();
         }
 
         private void OnVistaWizard_HelpRequested(object sender, HelpEventArgs hlpevent)
         {
-            HelpManager();
+            ShowHelp();
         }
 
         private void OnVistaWizard_Load(object sender, EventArgs e)
