@@ -45,7 +45,7 @@ namespace DocumentsConverter.Dialogs
 
             using (RegistryKey cobraKey = Registry.CurrentUser.OpenSubKey("Software\\cobra\\HiddenWelcomePages"))
             {
-                return ((cobraKey != null) && Convert.ToBoolean(cobraKey.GetValue(wizardName, false)));
+                return cobraKey != null && Convert.ToBoolean(cobraKey.GetValue(wizardName, false));
             }
         }
 
