@@ -107,7 +107,7 @@ namespace DocumentsConverter.Dialogs
             ((ISupportInitialize)this.gridControlViews).BeginInit();
             ((ISupportInitialize)this.gridView1).BeginInit();
             ((ISupportInitialize)this.repositoryItemCheckEdit1).BeginInit();
-            base.SuspendLayout();
+            this.SuspendLayout();
             resources.ApplyResources(this.VistaWizardControl, "VistaWizardControl");
             this.VistaWizardControl.Controls.Add(this.WizardPageWelcome);
             this.VistaWizardControl.Controls.Add(this.wizardPageChooseDatabase);
@@ -256,18 +256,18 @@ namespace DocumentsConverter.Dialogs
             resources.ApplyResources(this.labelControl3, "labelControl3");
             this.labelControl3.Name = "labelControl3";
             resources.ApplyResources(this, "$this");
-            base.AutoScaleMode = AutoScaleMode.Font;
-            base.Controls.Add(this.VistaWizardControl);
-            base.FormBorderStyle = FormBorderStyle.FixedDialog;
-            base.HelpButton = true;
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.Controls.Add(this.VistaWizardControl);
+            this.FormBorderStyle = FormBorderStyle.FixedDialog;
+            this.HelpButton = true;
             this.LookAndFeel.SkinName = "Office 2010 Blue";
             this.LookAndFeel.UseDefaultLookAndFeel = false;
-            base.MaximizeBox = false;
-            base.MinimizeBox = false;
-            base.Name = "DocumentsConverterWizard";
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "DocumentsConverterWizard";
             this.HelpButtonClicked += new CancelEventHandler(this.OnVistaWizard_HelpButtonClicked);
-            base.Load += new System.EventHandler(this.OnVistaWizard_Load);
-            base.HelpRequested += new HelpEventHandler(this.OnVistaWizard_HelpRequested);
+            this.Load += new System.EventHandler(this.OnVistaWizard_Load);
+            this.HelpRequested += new HelpEventHandler(this.OnVistaWizard_HelpRequested);
             ((ISupportInitialize)this.VistaWizardControl).EndInit();
             this.VistaWizardControl.ResumeLayout(false);
             this.WizardPageWelcome.ResumeLayout(false);
@@ -287,7 +287,7 @@ namespace DocumentsConverter.Dialogs
             ((ISupportInitialize)this.gridControlViews).EndInit();
             ((ISupportInitialize)this.gridView1).EndInit();
             ((ISupportInitialize)this.repositoryItemCheckEdit1).EndInit();
-            base.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
     }
 }
